@@ -637,7 +637,6 @@ public class GameController : MonoBehaviour
                         UIcontroller.displayMsg("Wrong action!", "red", 2f);
                         audioSrc.clip = mistake;
                         audioSrc.Play();
-                        mistakes = mistakes + 1;
                         player.performAction(idleAction);
                     }
                 }
