@@ -250,7 +250,7 @@ namespace UnityEngine
                 }
             }
 
-            foreach (Object obj in doomed.ToList())
+            foreach (Object obj in doomed)
             {
                 destroy(obj);
             }

@@ -49,9 +49,11 @@ public class GameTests
         return Object.FindObjectOfType<GameController>();
     }
 
+    static readonly FieldInfo SetsField = typeof(GameController).GetField("sets", Private);
+
     static List<Set> Sets(GameController game)
     {
-        return (List<Set>)typeof(GameController).GetField("sets", Private).GetValue(game);
+        return (List<Set>)SetsField.GetValue(game);
     }
 
     static int Count(object controller, string counter)
@@ -241,7 +243,7 @@ public class GameTests
         {
             Set set = new Set();
             set.setTurns(new List<Turn> { turn });
-            typeof(GameController).GetField("sets", Private).SetValue(game, new List<Set> { set });
+            SetsField.SetValue(game, new List<Set> { set });
             game.setCount = game.turnCount = game.actionCount = 0;
         };
         System.Func<Turn, Action, bool> attempt = (expected, done) =>
