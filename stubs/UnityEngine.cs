@@ -280,7 +280,7 @@ namespace UnityEngine
         internal static List<GameObject> activeObjects()
         {
             List<GameObject> found = new List<GameObject>();
-            foreach (GameObject root in roots.ToList())
+            foreach (GameObject root in roots)
             {
                 collect(root, found);
             }
