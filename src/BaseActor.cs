@@ -60,9 +60,8 @@ public class BaseActor : MonoBehaviour
                 case State.idle:
                     break;
                 case State.moving:
-                    // speed is applied per frame without Time.deltaTime, so it is units per frame,
-                    // not per second.
-                    transform.position = Vector3.MoveTowards(transform.position, moveTarget, speed);
+                    // speed is in units per second, scaled by the frame's Time.deltaTime.
+                    transform.position = Vector3.MoveTowards(transform.position, moveTarget, speed * Time.deltaTime);
                     // Exact equality works here because MoveTowards returns the target itself once
                     // it is within reach.
                     if(transform.position == moveTarget)
@@ -181,8 +180,8 @@ public class BaseActor : MonoBehaviour
         if(obj != null)
         {
             Vector3 p = obj.transform.position;
-            // The offset is r2 to the right and -0.2*r2 in z. For example, r2 = 2 gives (+2, 0,
-            // -0.4).
+            // The offset is r2 to the right or to the left, at random, and -0.2*r2 in z. For
+            // example, r2 = 2 gives (+2, 0, -0.4) or (-2, 0, -0.4).
             float r = Random.Range(0f, 1f);
             float r2 = Random.Range(1f, 2.5f);
             if(r > 0.5f)
@@ -191,7 +190,7 @@ public class BaseActor : MonoBehaviour
             }
             else
             {
-                p = p + new Vector3(r2, 0, -0.2f * r2);
+                p = p + new Vector3(-r2, 0, -0.2f * r2);
             }
             
 
