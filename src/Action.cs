@@ -185,7 +185,7 @@ public class Action
                     return string.Format("[Action: " + actionType.ToString() + " to somewhere]");
                 }
             case "speak":
-                return string.Format("[Action: " + actionType.ToString() + " saying '" + speak + "']");
+                return string.Format("[Action: {0} saying '{1}']", actionType, speak);
             case "emote":
                 return string.Format("[Action: " + actionType.ToString() + " " + emote.ToString() + "]");
             default:

@@ -230,14 +230,18 @@ public class Set {
     }
 
     public override string ToString() {
-        return string.Format("[Set, turns: " + printTurnList(turns) + "]");
+        return string.Format("[Set, turns: {0}]", printTurnList(turns));
     }
 
     /// <summary>
-    /// One turn per line, with a newline after every turn including the last.
+    /// One turn per line, with a newline after every turn including the last. A list not yet
+    /// generated prints as empty.
     /// </summary>
     private string printTurnList(List<Turn> turnList) {
         string turnString = string.Empty;
+        if (turnList == null) {
+            return turnString;
+        }
         for (int i = 0; i < turnList.Count; i++) {
             turnString += turnList[i].ToString();
             turnString += "\n";

@@ -44,7 +44,7 @@ public class Turn {
     }
 
     public override string ToString() {
-        return string.Format("[Turn, actor: " + actorId.ToString() + ", actions: " + printActionList(actions) + "]");
+        return string.Format("[Turn, actor: {0}, actions: {1}]", actorId, printActionList(actions));
     }
 
     private string printActionList(List<Action> actionList) {
