@@ -39,7 +39,7 @@ public class CardController : MonoBehaviour
 
     /// <summary>
     /// Appends to any cards already in the list, then shuffles the whole list. An empty list makes
-    /// cards[0] throw.
+    /// cards[currentPos] throw.
     /// </summary>
     public void generateCards(List<string> cardTexts)
     {
@@ -59,9 +59,9 @@ public class CardController : MonoBehaviour
         }
 
         titleReference.text = titleText + "(" + (currentPos + 1) + "/" + cards.Count + ")";
-        // The body always shows the first card. The title uses currentPos, for example "Card
-        // (1/5)" when currentPos is 0.
-        textReference.text = cards[0].getText();
+        // The body and the title both show the card at currentPos, for example "Card (1/5)" when
+        // currentPos is 0.
+        textReference.text = cards[currentPos].getText();
     }
 
     private void addCard(string text)
