@@ -115,8 +115,14 @@ public class GameTests
     public void TutorialDoneRightGoesOnToTheGame()
     {
         Begin(true);
-        Run("click PlayButton", "wait 3.1", "key return", "wait 3.1", "click Tree", "type This is a tutorial",
-            "click SpeakButton", "click EmoteBtn_happy", "wait 3.1");
+        Run("click PlayButton", "wait 3.1", "key return", "wait 3.1");
+        Transform player = Object.FindObjectOfType<BaseActor>().transform;
+        Vector3 start = player.position;
+        // The player walks to the Tree at its speed per second, one frame's share at a time.
+        Run("click Tree");
+        Assert.NotEqual(start, player.position);
+        Assert.Equal(player.position, Vector3.MoveTowards(start, player.position, 3f * Program.FrameLength));
+        Run("type This is a tutorial", "click SpeakButton", "click EmoteBtn_happy", "wait 3.1");
         Assert.True(Global.instance.hasSeenTutorial);
         Assert.Equal("Scenes/Game", Program.scene);
     }
@@ -326,6 +332,11 @@ public class GameTests
                 Assert.Equal(last, set.generateCardText().EndsWith("\n-THE END-"));
             }
         }
+
+        // With only the player to draw, the first turn's actor draw fails and is logged; the set is
+        // still built, that turn keeping -1.
+        Set alone = new Set(Generator(Named("Tree"), 4, "You"), 0);
+        Assert.Equal(-1, alone.getTurns()[0].getActorId());
     }
 
     [Fact]
